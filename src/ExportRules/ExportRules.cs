@@ -558,9 +558,7 @@ namespace ExportRules
                 foreach (int id in actProfile.EmailNotificationUsers)
                 {
                     User user = usersMgr.GetUserById(id);
-                    // Unlike groups, a missing user is not checked for null before its name is
-                    // read.
-                    if (user.Name != null)
+                    if (user != null)
                         nameList.Add(user.Name);
 
                 }
@@ -589,9 +587,9 @@ namespace ExportRules
             for (int i = 0; i < filter.Lines.Count; i++)
             {
                 FilterLine filterLine = filter.Lines.GetAt(i);
-                // Padding on the left adds the opening brackets before this line's field is
+                // Padding on the right adds the opening brackets just before this line's field is
                 // appended.
-                expr = expr.PadLeft(expr.Length + filterLine.OpenBracketsCount, '(');
+                expr = expr.PadRight(expr.Length + filterLine.OpenBracketsCount, '(');
 
                 // Extended lines show their own field name; other lines show the database column
                 // name.
