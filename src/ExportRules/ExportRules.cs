@@ -114,14 +114,14 @@ namespace ExportRules
                 if (param.HasParameter("target"))
                     m_exportFolder = param.FetchParamValue("target");
                 else
-                    m_exportFolder = m_programFolder + "\\Configuration reports";
+                    m_exportFolder = Path.Combine(m_programFolder, "Configuration reports");
 
                 // The base folder must exist before the dated subfolder is made inside it.
                 if (!Directory.Exists(m_exportFolder))
                     Directory.CreateDirectory(m_exportFolder);
 
                 // One report folder per calendar day, for example "Reports 2024-03-15".
-                m_exportFolder = m_exportFolder + "\\Reports " + DateTime.Now.Date.ToString("yyyy-MM-dd");
+                m_exportFolder = Path.Combine(m_exportFolder, "Reports " + DateTime.Now.Date.ToString("yyyy-MM-dd"));
 
                 // A second run on the same day moves the earlier folder aside under a unique name.
                 // Each run therefore starts from an empty folder, and no old report files are
@@ -132,11 +132,11 @@ namespace ExportRules
 
                 // The stylesheet points to the logo by relative URL, so every folder holding a
                 // report needs its own copy of the image.
-                File.Copy(m_programFolder + "\\Data\\Graphics\\GFI_EventsManager_logo-70.gif", m_exportFolder + "\\GFI_EventsManager_logo-70.gif");
+                File.Copy(Path.Combine(m_programFolder, "Data", "Graphics", "GFI_EventsManager_logo-70.gif"), Path.Combine(m_exportFolder, "GFI_EventsManager_logo-70.gif"));
 
                 // Rule set pages go under RuleSets, the path that CreateProfileLink puts in its
                 // links.
-                string profilesFolder = m_exportFolder + "\\RuleSets";
+                string profilesFolder = Path.Combine(m_exportFolder, "RuleSets");
                 Directory.CreateDirectory(profilesFolder);
                 // Rule set pages are written before the computers overview that links to them.
                 ExportProfiles(profilesFolder, ProfilesSettings.ProfileType.Windows);
@@ -144,7 +144,7 @@ namespace ExportRules
                 GenerateComputersReport(m_exportFolder);
 
                 // Opens the overview only after every file has been written and closed.
-                System.Diagnostics.Process.Start("IExplore.exe", m_exportFolder + "\\computers.html");
+                System.Diagnostics.Process.Start("IExplore.exe", Path.Combine(m_exportFolder, "computers.html"));
             }
             catch (Exception e)
             {
@@ -175,7 +175,7 @@ namespace ExportRules
         {
             // OpenOrCreate does not truncate; the folder is new on each run, so the file starts
             // empty.
-            FileStream fs = new FileStream(folder + "\\computers.html", FileMode.OpenOrCreate);
+            FileStream fs = new FileStream(Path.Combine(folder, "computers.html"), FileMode.OpenOrCreate);
             TextWriter tw = new StreamWriter(fs);
             HtmlTextWriter writer = new HtmlTextWriter(tw);
 			
@@ -238,7 +238,7 @@ namespace ExportRules
 					{
                         // Unix seconds, shifted to local time by today's UTC offset. For example,
                         // 86400 gives 1970-01-02 00:00 UTC plus the offset.
-                        DateTime time = (new DateTime(1970, 1, 1)).AddSeconds(scanTime) + (DateTime.Now - DateTime.UtcNow);
+                        DateTime time = (new DateTime(1970, 1, 1)).AddSeconds(scanTime) + TimeZoneInfo.Local.GetUtcOffset(DateTime.Now);
                         writer.WriteLine(limitOutput ? "<span class=\"evaluationWarning\">Limited output</span>" : time.ToString());
 					}
 					else
@@ -329,9 +329,7 @@ namespace ExportRules
 
             AppliedProfiles = GetProfilesForComputer(computer);
 			
-            // The file name ends in "-Rules.html", while the overview links to "-rules.html". The
-            // two match only on a file system that ignores case.
-            FileStream fs = new FileStream(folder + "\\" + computer.Name + "-Rules.html", FileMode.OpenOrCreate);
+            FileStream fs = new FileStream(Path.Combine(folder, computer.Name + "-rules.html"), FileMode.OpenOrCreate);
             TextWriter tw = new StreamWriter(fs);
             writer = new HtmlTextWriter(tw);
 
@@ -367,7 +365,7 @@ namespace ExportRules
             {
                 if (fold.Type == type)
                 {
-                    string newFolder = folder + "\\" + fold.Name;
+                    string newFolder = Path.Combine(folder, fold.Name);
                     Directory.CreateDirectory(newFolder);
 
                     List<Profile> profiles;
@@ -421,8 +419,8 @@ namespace ExportRules
             Console.WriteLine("Generating report for ruleset " + profile.Name);
 
             // Several rule sets share a folder, so the logo is copied only once per folder.
-            if (!File.Exists(folder + "\\GFI_EventsManager_logo-70.gif"))
-                File.Copy(m_programFolder + "\\Data\\Graphics\\GFI_EventsManager_logo-70.gif", folder + "\\GFI_EventsManager_logo-70.gif");
+            if (!File.Exists(Path.Combine(folder, "GFI_EventsManager_logo-70.gif")))
+                File.Copy(Path.Combine(m_programFolder, "Data", "Graphics", "GFI_EventsManager_logo-70.gif"), Path.Combine(folder, "GFI_EventsManager_logo-70.gif"));
 
 
             RulesManager rulesMgr = new RulesManager();
@@ -434,7 +432,7 @@ namespace ExportRules
             profile.Name = SanitizeString(profile.Name);
 
             // A name containing '/' would otherwise be read as a subfolder in this path.
-            FileStream fs = new FileStream(folder + "\\" + profile.Name + ".html", FileMode.OpenOrCreate);
+            FileStream fs = new FileStream(Path.Combine(folder, profile.Name + ".html"), FileMode.OpenOrCreate);
             TextWriter tw = new StreamWriter(fs);
             writer = new HtmlTextWriter(tw);
 

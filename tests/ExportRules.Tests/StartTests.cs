@@ -42,6 +42,16 @@ namespace ExportRules.Tests
         }
 
         [Fact]
+        public void TargetFolderIsTheValueAfterTheColon()
+        {
+            Params param = new Params(new[] { "/other", "/TARGET:/tmp/out:1" });
+            Assert.True(param.HasParameter("target"));
+            Assert.Equal("/tmp/out:1", param.FetchParamValue("target"));
+            Assert.False(new Params(new[] { "/target" }).HasParameter("target"));
+            Assert.Equal("", new Params(new string[0]).FetchParamValue("target"));
+        }
+
+        [Fact]
         public void FailureIsLoggedAsAnError()
         {
             RuntimeHelpers.RunClassConstructor(typeof(Program).TypeHandle);
