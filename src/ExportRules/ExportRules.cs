@@ -292,23 +292,21 @@ namespace ExportRules
         /// </summary>
         private static List<Profile> GetProfilesForComputer(ComputerInfo computer)
         {
-            List<Profile> result;
-            List<int> pros;
+            List<int> profileIds;
             if (computer.WindowsEventsInheritSettings)
             {
-                pros = m_computersMgr.getProfilesIdsForGroup(m_computersMgr.GetGroup(computer.GroupId));
+                profileIds = m_computersMgr.getProfilesIdsForGroup(m_computersMgr.GetGroup(computer.GroupId));
             }
             else
             {
-                pros = m_computersMgr.GetProfilesIdsForComputer(computer);
+                profileIds = m_computersMgr.GetProfilesIdsForComputer(computer);
             }
-            result = new List<Profile>();
-            Profile profile;
-            foreach (int i in pros)
+            List<Profile> result = new List<Profile>();
+            foreach (int id in profileIds)
             {
-                profile = m_profilesMgr.GetProfileById(i);
+                Profile profile = m_profilesMgr.GetProfileById(id);
                 if (profile != null && profile.Type == ProfilesSettings.ProfileType.Windows)
-                    result.Add(m_profilesMgr.GetProfileById(i));
+                    result.Add(profile);
             }
             return result;
         }
