@@ -196,9 +196,8 @@ namespace ExportRules
 			            break;
 
 			    }
-				List<Profile> profiles;
 				ComputerInfo comp = computers[i];
-				profiles = GetProfilesForComputer(comp);
+				List<Profile> profiles = GetProfilesForComputer(comp);
 				string profilesString = "";
 				for (int j = 0; j < profiles.Count; j++)
 				{
@@ -217,8 +216,7 @@ namespace ExportRules
                 writer.WriteLine(limitOutput ? "<span class=\"evaluationWarning\">Limited output</span>" : profilesString);
                 writer.WriteLine("</td><td>");
 
-				Dictionary<string, uint> scanInfos;
-				scanInfos = m_evtScanStatsManager.GetScanInfosForComputer(comp.Name);
+				Dictionary<string, uint> scanInfos = m_evtScanStatsManager.GetScanInfosForComputer(comp.Name);
 				if (scanInfos.Count == 0)
 				{
 					writer.WriteLine(limitOutput ? "<span class=\"evaluationWarning\">Limited output</span>" : "Not scanned");
@@ -250,8 +248,8 @@ namespace ExportRules
                 writer.WriteLine("</td><td>");
 				// The group's frequency in seconds. For example, 90061 prints as "1.01:01:01", the
 				// D.H:M:S form named in the header.
-				int group_frequency = m_computersMgr.GetGroup(comp.GroupId).ScanFrequency;
-				TimeSpan ts = TimeSpan.FromSeconds(group_frequency);
+				int groupFrequency = m_computersMgr.GetGroup(comp.GroupId).ScanFrequency;
+				TimeSpan ts = TimeSpan.FromSeconds(groupFrequency);
 
                 writer.WriteLine(limitOutput ? "<span class=\"evaluationWarning\">Limited output</span>" : ts.ToString());
                 writer.WriteLine("</td><td>");
@@ -322,24 +320,21 @@ namespace ExportRules
 
             RulesManager rulesMgr = new RulesManager();
 
-            List<Profile> AppliedProfiles;
-            HtmlTextWriter writer;
-
-            AppliedProfiles = GetProfilesForComputer(computer);
+            List<Profile> appliedProfiles = GetProfilesForComputer(computer);
 			
             FileStream fs = new FileStream(Path.Combine(folder, computer.Name + "-rules.html"), FileMode.OpenOrCreate);
             TextWriter tw = new StreamWriter(fs);
-            writer = new HtmlTextWriter(tw);
+            HtmlTextWriter writer = new HtmlTextWriter(tw);
 
             writer.WriteLine("<html><head>" + CreateStyle() + "</head><body>");
             GenerateReportHeader(writer, "Rule sets for computer '" + computer.Name + "'");
 
             // Each applied rule set gets its own table, headed with its name because one page
             // holds several.
-            foreach (Profile pro in AppliedProfiles)
+            foreach (Profile profile in appliedProfiles)
             {
-                List<RuleInfo> rules = rulesMgr.GetRulesForProfile(pro.Id);
-                GenerateTableForProfile(pro, writer, rules, true);
+                List<RuleInfo> rules = rulesMgr.GetRulesForProfile(profile.Id);
+                GenerateTableForProfile(profile, writer, rules, true);
                 writer.WriteBreak();
             }
 			
@@ -366,8 +361,7 @@ namespace ExportRules
                     string newFolder = Path.Combine(folder, fold.Name);
                     Directory.CreateDirectory(newFolder);
 
-                    List<Profile> profiles;
-                    profiles = m_profilesMgr.GetProfiles(fold.Id);
+                    List<Profile> profiles = m_profilesMgr.GetProfiles(fold.Id);
 
                     foreach (Profile profile in profiles)
                         if (type == ProfilesSettings.ProfileType.Windows)
@@ -422,7 +416,6 @@ namespace ExportRules
 
 
             RulesManager rulesMgr = new RulesManager();
-            HtmlTextWriter writer;
 
             List<RuleInfo> rules = rulesMgr.GetRulesForProfile(profile.Id);
 
@@ -432,7 +425,7 @@ namespace ExportRules
             // A name containing '/' would otherwise be read as a subfolder in this path.
             FileStream fs = new FileStream(Path.Combine(folder, profile.Name + ".html"), FileMode.OpenOrCreate);
             TextWriter tw = new StreamWriter(fs);
-            writer = new HtmlTextWriter(tw);
+            HtmlTextWriter writer = new HtmlTextWriter(tw);
 
 
             writer.WriteLine("<html><head>" + CreateStyle() + "</head><body>");
@@ -693,12 +686,11 @@ namespace ExportRules
         /// </summary>
         public static string GetType(Filter filter)
         {
-            string result;
             FieldValuesInfo fieldsValues = new FieldValuesInfo();
             ResStrings resStrings = new ResStrings();
             resStrings.SetModule("selmcrmi");
 
-            result = "";
+            string result = "";
             for (int i = 0; i < filter.Lines.Count; ++i)
             {
                 FilterLine filterLine = filter.Lines.GetAt(i);
