@@ -236,7 +236,7 @@ namespace ExportRules
 					{
                         // Unix seconds, shifted to local time by today's UTC offset. For example,
                         // 86400 gives 1970-01-02 00:00 UTC plus the offset.
-                        DateTime time = (new DateTime(1970, 1, 1)).AddSeconds(scanTime) + TimeZoneInfo.Local.GetUtcOffset(DateTime.Now);
+                        DateTime time = new DateTime(1970, 1, 1).AddSeconds(scanTime) + TimeZoneInfo.Local.GetUtcOffset(DateTime.Now);
                         writer.WriteLine(limitOutput ? "<span class=\"evaluationWarning\">Limited output</span>" : time.ToString());
 					}
 					else
@@ -450,7 +450,7 @@ namespace ExportRules
         {
             if (writeProfileName)
             {
-                writer.WriteLine("<div class=\"profileName\">" + "Rules for profile '" + profile.Name + "'" + "</div>");
+                writer.WriteLine("<div class=\"profileName\">Rules for profile '" + profile.Name + "'</div>");
                 writer.WriteBreak();
             }
 
@@ -551,16 +551,15 @@ namespace ExportRules
                         nameList.Add(user.Name);
 
                 }
+
+                string users = "";
+                for (int i = 0; i < nameList.Count; i++)
                 {
-                    string users = "";
-                    for (int i = 0; i < nameList.Count; i++)
-                    {
-                        users += nameList[i];
-                        if (i < nameList.Count - 1)
-                            users += ",";
-                    }
-                    return users;
+                    users += nameList[i];
+                    if (i < nameList.Count - 1)
+                        users += ",";
                 }
+                return users;
             }
             return "Nobody";
         }
