@@ -419,10 +419,10 @@ namespace ExportRules
 
             List<RuleInfo> rules = rulesMgr.GetRulesForProfile(profile.Id);
 
-            // sanitize the profiles name from '/' and '\'
+            // sanitize the profiles name from '/'
             profile.Name = SanitizeString(profile.Name);
 
-            // A name containing '/' or '\' would otherwise be read as a subfolder in this path.
+            // A name containing '/' would otherwise be read as a subfolder in this path.
             FileStream fs = new FileStream(Path.Combine(folder, profile.Name + ".html"), FileMode.OpenOrCreate);
             TextWriter tw = new StreamWriter(fs);
             HtmlTextWriter writer = new HtmlTextWriter(tw);
